@@ -29,7 +29,8 @@ namespace Digitizer.CompareVersionTool.Logic
         /// </summary>
         public int RunCompareVersions(GetFwVersionLogic logic)
         {
-            if (!_option.CmpFwProjectId.Any(id => uint.Parse(id) == uint.Parse(logic.ProjectId)))
+            uint project = uint.Parse(logic.ProjectId);
+            if (!_option.CmpFwProjectId.Any(id => uint.Parse(id) == project))
             {
                 return (int)EnCmpVerError.OtherProject;
             }
