@@ -61,8 +61,7 @@ namespace G6Production.SetDeviceTypeFwAndUpdateThroughCfuTool
                     // Compare versions
                     int cmpVerRes = CheckFwVersion(logic);
                     // A forced platform ID is applied only when the compare result is Equal. Any
-                    // other result just logs an error, and result keeps the Success value from the
-                    // version read, so the tool still exits with Success without updating.
+                    // other result logs an error and gives GeneralError, without updating.
                     if (_options.ForceFwPlatformId != 0u)
                     {
                         // Platform ID set by user, need to refresh platform ID in FW
@@ -71,7 +70,8 @@ namespace G6Production.SetDeviceTypeFwAndUpdateThroughCfuTool
                         if (cmpVerRes == (int)EnCmpVerError.Equal)
                         {
                             // set flag to make firmware update
-                            if (ForceNewPlatform(_options.ForceFwPlatformId) == (int)FirmwareErrorCodes.Success)
+                            result = ForceNewPlatform(_options.ForceFwPlatformId);
+                            if (result == (int)FirmwareErrorCodes.Success)
                             {
                                 forcePlatformChange = true;
                             }
@@ -79,12 +79,13 @@ namespace G6Production.SetDeviceTypeFwAndUpdateThroughCfuTool
                         else
                         {
                             _log.Error("Can't force new Platform ID, Project ID value is incorrect!");
+                            result = (int)FirmwareErrorCodes.GeneralError;
                         }
                     }
                     else if ((cmpVerRes != (int)EnCmpVerError.Equal) && (cmpVerRes != (int)EnCmpVerError.Greater))
                     {
                         // Platform ID is '0' thus only set CFU Component ID
-                        SetCfuComponentId();
+                        result = SetCfuComponentId();
 
                         // set flag to make firmware update
                         forcePlatformChange = true;

@@ -87,11 +87,12 @@ public class ToolTests : IDisposable
     }
 
     [Theory]
-    [InlineData(FullDevice, "11")]
-    [InlineData("FwVersion=1.2.3.4.5.6\nProjectId=10\nSetCfuComponentId=\nSetCfuEku=\nSetCfuUnlockEku=\n", "10")]
-    public void ForcedPlatform_NotEqualOrRefused_WritesNothingMoreAndDoesNotUpdate(string device, string project)
+    [InlineData(FullDevice, "11", "7", FirmwareErrorCodes.GeneralError)]
+    [InlineData("FwVersion=1.2.3.4.5.6\nProjectId=10\nSetCfuComponentId=\nSetCfuEku=\nSetCfuUnlockEku=\n", "10", "7", FirmwareErrorCodes.UnexpectedGeneralResponse)]
+    [InlineData("FwVersion=1.2.3.4.5.6\nProjectId=10\n", "11", "0", FirmwareErrorCodes.UnexpectedGeneralResponse)]
+    public void NotEqualForcedPlatformOrRefusedWrite_GivesErrorWritesNothingMoreAndDoesNotUpdate(string device, string project, string platform, FirmwareErrorCodes error)
     {
-        Assert.Equal(FirmwareErrorCodes.Success, Run(device, "--forceFwPlatformId", "7", "--fwProjectId", project));
+        Assert.Equal(error, Run(device, "--forceFwPlatformId", platform, "--fwProjectId", project));
         Assert.Equal(device, File.ReadAllText(DevicePath));
         Assert.Null(UpdateArgs);
     }
