@@ -224,14 +224,14 @@ namespace G6Production.SetDeviceTypeFwAndUpdateThroughCfuTool
             // The platform ID is appended in decimal, so 5 gives DefaultEkuInitials followed by
             // "5". A longer ID can push the string past MaxEkuSize, and then the protocol sends
             // nothing.
-            string pbuf = DefaultEkuInitials + platformId;
+            string eku = DefaultEkuInitials + platformId;
             SetDeviceTypeFwAndUpdateThroughCfuNxpProtocol protocol = new SetDeviceTypeFwAndUpdateThroughCfuNxpProtocol(ref _device, _options.DeviceIndex);
 
-            _log.Info($"Setting CFU EKU to: {pbuf}");
+            _log.Info($"Setting CFU EKU to: {eku}");
 
             try
             {
-                protocol.SetCfuEku(pbuf, (uint)_options.Timeout);
+                protocol.SetCfuEku(eku, (uint)_options.Timeout);
             }
             catch (CommandFailedException)
             {
@@ -251,14 +251,14 @@ namespace G6Production.SetDeviceTypeFwAndUpdateThroughCfuTool
         int SetCfuUnlockEku(uint platformId)
         {
             // Same decimal suffix as SetCfuEku, using the unlock prefix instead.
-            string pbuf = DefaultUnlockEkuInitials + platformId;
+            string eku = DefaultUnlockEkuInitials + platformId;
             SetDeviceTypeFwAndUpdateThroughCfuNxpProtocol protocol = new SetDeviceTypeFwAndUpdateThroughCfuNxpProtocol(ref _device, _options.DeviceIndex);
 
-            _log.Info($"Setting CFU Unlock EKU to: {pbuf}");
+            _log.Info($"Setting CFU Unlock EKU to: {eku}");
 
             try
             {
-                protocol.SetCfuUnlockEku(pbuf, (uint)_options.Timeout);
+                protocol.SetCfuUnlockEku(eku, (uint)_options.Timeout);
             }
             catch (CommandFailedException)
             {
